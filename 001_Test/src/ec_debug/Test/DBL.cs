@@ -288,8 +288,19 @@ namespace Debug
         #endregion
 
         #region -- ExecuteInsert --
+        /// <summary>
+        /// 插入一行：每个键为列名，其 SqlParameter 为该列的值。
+        /// </summary>
         public static void ExecuteInsert(string _table, System.Collections.Generic.Dictionary<string, SqlParameter> _dictParams)
-        { }
+        {
+            SqlParameter[] _params = new SqlParameter[_dictParams.Count];
+            _dictParams.Values.CopyTo(_params, 0);
+            foreach (string _column in _dictParams.Keys)
+            {
+                _dictParams[_column].ParameterName = "@" + _column;
+            }
+            ExecuteSql("insert into " + _table + " (" + string.Join(",", _dictParams.Keys) + ") values (@" + string.Join(",@", _dictParams.Keys) + ")", _params);
+        }
         #endregion
 
 
