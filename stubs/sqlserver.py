@@ -26,7 +26,7 @@ def error(_number, _message):
 class Params(dict):
     """T-SQL parameter names are case-insensitive."""
     def __missing__(self, _name):
-        return dict.get(self, _name.lower())
+        return dict.__getitem__(self, _name.lower())
 
 
 class Reader:
@@ -162,9 +162,9 @@ class Connection(socketserver.BaseRequestHandler):
         try:
             cursor = self.db.execute(_sql, _params)
             rows = cursor.fetchall()
-        except (sqlite3.Error, ValueError) as ex:
+        except sqlite3.Error as ex:
             return error(50000, str(ex))
-        verb = _sql.lstrip().split(None, 1)[0].lower() if _sql.strip() else ""
+        verb = (_sql.split() or [""])[0].lower()
         if cursor.description is None:
             return done(0x10, CURCMD[verb], cursor.rowcount, _done) if verb in CURCMD else done(0, 0, 0, _done)
         columns = [column([r[i] for r in rows]) for i in range(len(cursor.description))]
