@@ -45,8 +45,8 @@ case "${1:-}" in
     start) start ;;
     stop) stop ;;
     test)
-        start
         trap stop EXIT
+        start
         dotnet test ec_debug.slnx --no-build -nologo
         ;;
     *) echo "usage: ./site.sh start | stop | test" >&2; exit 2 ;;
