@@ -62,19 +62,6 @@ namespace ec_tests
         #endregion
 
         [Fact]
-        public void ListBindsInSortOrder()
-        {
-            xxGridView _grid = new xxGridView();
-            _grid.AutoSort = true;
-            _grid.CurrentSortExpression = "id";
-            _grid.CurrentSortDirection = "desc";
-            _grid.DataSetSource = Items();
-            _grid.OnGridBind<Item>();
-            Assert.Equal(3, _grid.RecordCount);
-            Assert.Equal("3,2,1", Ids(_grid));
-        }
-
-        [Fact]
         public void SortPostBackTogglesDirectionAndRebinds()
         {
             xxGridView _grid = InitGrid();
@@ -115,7 +102,7 @@ namespace ec_tests
         }
 
         [Fact]
-        public void DataTableAndDataSetBindInSortOrder()
+        public void ListDataTableAndDataSetBindInSortOrder()
         {
             xxGridView _grid = new xxGridView();
             _grid.AutoSort = true;
@@ -127,10 +114,17 @@ namespace ec_tests
             Assert.Equal(3, _grid.RecordCount);
             DataSet _ds = new DataSet();
             _ds.Tables.Add(Table());
+            _ds.Tables[0].Rows.RemoveAt(0);
             _grid.CurrentSortDirection = "desc";
             _grid.DataSetSource = _ds;
             _grid.OnGridBind<DataRowView>();
-            Assert.Equal("2,1,3", Ids(_grid));
+            Assert.Equal("2,3", Ids(_grid));
+            Assert.Equal(2, _grid.RecordCount);
+            _grid.CurrentSortExpression = "id";
+            _grid.DataSetSource = Items();
+            _grid.OnGridBind<Item>();
+            Assert.Equal("3,2,1", Ids(_grid));
+            Assert.Equal(3, _grid.RecordCount);
         }
 
         [Fact]
