@@ -72,6 +72,8 @@ namespace ec_tests
             Assert.Contains("no_such_table", _ex.Message);
             _ex = Assert.Throws<Exception>(() => SQLHelper.ExecuteSP("no_such_procedure"));
             Assert.Contains("Could not find stored procedure 'no_such_procedure'", _ex.Message);
+            _ex = Assert.Throws<Exception>(() => SQLHelper.ExecuteReader("no_such_procedure", null, CommandType.StoredProcedure));
+            Assert.Contains("Could not find stored procedure 'no_such_procedure'", _ex.Message);
         }
 
         [Fact]
@@ -85,6 +87,16 @@ namespace ec_tests
             DataTable _dt = RoleService.GetRoleDT("it");
             Assert.Equal(2, _dt.Rows.Count);
             Assert.Equal(4, RoleService.GetRolesList("").Count);
+            string _connection = SQLHelper.connectionString;
+            SQLHelper.connectionString = "Data Source=127.0.0.1,1;Connect Timeout=1;User ID=ec_debug;Password=ec_debug";
+            try
+            {
+                Assert.Throws<SqlException>(() => RoleService.GetRolesList(""));
+            }
+            finally
+            {
+                SQLHelper.connectionString = _connection;
+            }
         }
     }
 }

@@ -135,11 +135,24 @@ namespace ec_tests
             _grid.DataSetSource = Items();
             _grid.OnGridBind<Item>();
             Assert.Equal("1,3,2", Ids(_grid));
+            Assert.Equal(3, _grid.RecordCount);
             _grid.AutoSort = false;
             _grid.CurrentSortExpression = "id";
             _grid.DataSetSource = Items();
             _grid.OnGridBind<Item>();
             Assert.Equal("1,3,2", Ids(_grid));
+        }
+
+        [Fact]
+        public void BindErrorOnTheFirstPageIsThrown()
+        {
+            xxGridView _grid = new xxGridView();
+            _grid.CurrentSortExpression = "id";
+            _grid.DataSetSource = Items();
+            BoundField _missing = new BoundField();
+            _missing.DataField = "missing";
+            _grid.Columns.Add(_missing);
+            Assert.Throws<System.Web.HttpException>(() => _grid.OnGridBind<Item>());
         }
 
         [Fact]
@@ -175,11 +188,20 @@ namespace ec_tests
             IxlaNo.FarControls.FarGridView _grid = new IxlaNo.FarControls.FarGridView();
             _grid.Page = new Page();
             _grid.On_Init(_grid, EventArgs.Empty);
+            _grid.AllowPaging = true;
+            _grid.DataSetSource = Table();
+            _grid.OnGridBind<DataRowView>();
+            Assert.Equal(3, _grid.RecordCount);
+            ((IPostBackEventHandler)_grid).RaisePostBackEvent("Sort$name");
+            ((IPostBackEventHandler)_grid).RaisePostBackEvent("Page$1");
             _grid.AutoSort = true;
             _grid.GridBindEvent += delegate { _grid.DataSetSource = Table(); _grid.OnGridBind<DataRowView>(); };
             ((IPostBackEventHandler)_grid).RaisePostBackEvent("Sort$name");
-            Assert.Equal("3,1,2", Ids(_grid));
-            Assert.Equal(3, _grid.RecordCount);
+            Assert.Equal("2,1,3", Ids(_grid));
+            BoundField _missing = new BoundField();
+            _missing.DataField = "missing";
+            _grid.Columns.Add(_missing);
+            Assert.Throws<System.Web.HttpException>(() => _grid.OnGridBind<DataRowView>());
         }
     }
 }

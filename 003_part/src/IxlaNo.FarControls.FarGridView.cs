@@ -205,10 +205,14 @@ namespace IxlaNo.FarControls
                                 }
                                 catch
                                 {
-                                    if (base.PageIndex > 1)
+                                    if (base.PageIndex > 0)
                                     {
                                         base.PageIndex -= 1;
                                         DataBind();
+                                    }
+                                    else
+                                    {
+                                        throw;
                                     }
                                 }
                             }
@@ -229,10 +233,14 @@ namespace IxlaNo.FarControls
                                 }
                                 catch
                                 {
-                                    if (base.PageIndex > 1)
+                                    if (base.PageIndex > 0)
                                     {
                                         base.PageIndex -= 1;
                                         DataBind();
+                                    }
+                                    else
+                                    {
+                                        throw;
                                     }
                                 }
                             }
@@ -253,10 +261,14 @@ namespace IxlaNo.FarControls
                                 }
                                 catch
                                 {
-                                    if (base.PageIndex > 1)
+                                    if (base.PageIndex > 0)
                                     {
                                         base.PageIndex -= 1;
                                         DataBind();
+                                    }
+                                    else
+                                    {
+                                        throw;
                                     }
                                 }
                             }
@@ -264,6 +276,9 @@ namespace IxlaNo.FarControls
                         else
                         {
                             DataSource = sourcedata;
+                            _recordCount = sourcedata is DataTable ? ((DataTable)sourcedata).DefaultView.Count
+                                : sourcedata is DataSet ? ((DataSet)sourcedata).Tables[0].DefaultView.Count
+                                : sourcedata is List<T> ? ((List<T>)sourcedata).Count : 0;
                             DataBind();
                         }                      
                                                
@@ -339,7 +354,8 @@ namespace IxlaNo.FarControls
                     CurrentSortDirection = "desc";
                 }
 
-                GridBind(this, EventArgs.Empty);
+                if (GridBind != null)
+                    GridBind(this, EventArgs.Empty);
             }
         #endregion
             
@@ -377,7 +393,8 @@ namespace IxlaNo.FarControls
             protected override void OnPageIndexChanging(GridViewPageEventArgs e)
             {
                 PageIndex = e.NewPageIndex;
-                GridBind(this, EventArgs.Empty);
+                if (GridBind != null)
+                    GridBind(this, EventArgs.Empty);
             }
         #endregion
 

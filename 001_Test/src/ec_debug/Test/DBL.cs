@@ -101,6 +101,7 @@ namespace Debug
             {
                 //预处理,并执行Sql
                 PrepareCommand(conn, cmd, null, _sqlstr, _params);
+                cmd.CommandType = _cmdtype;
                 SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 cmd.Parameters.Clear();
                 return reader;

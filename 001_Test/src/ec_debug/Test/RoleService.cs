@@ -61,7 +61,7 @@ namespace Debug
                     list.Add(role);
                 }
             }
-            catch { }
+            catch { throw; }
             return list;
 
 

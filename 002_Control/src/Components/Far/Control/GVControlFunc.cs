@@ -56,6 +56,9 @@ namespace ixvaTec.xxControls
                 if (CurrentSortExpression == string.Empty)
                 {
                     this.DataSource = sourcedata;
+                    this._recordCount = (sourcedata is System.Data.DataTable) ? (sourcedata as System.Data.DataTable).DefaultView.Count
+                        : (sourcedata is System.Data.DataSet) ? (sourcedata as System.Data.DataSet).Tables[0].DefaultView.Count
+                        : (sourcedata is List<T>) ? (sourcedata as List<T>).Count : 0;
                     this.DataBind();
                 }
                 else
@@ -80,10 +83,14 @@ namespace ixvaTec.xxControls
                         }
                         catch
                         {
-                            if (PageIndex>1)
+                            if (PageIndex>0)
                             {
                                 PageIndex-=1;
                                 this.DataBind();
+                            }
+                            else
+                            {
+                                throw;
                             }
                         }
                     }
@@ -106,10 +113,14 @@ namespace ixvaTec.xxControls
                         }
                         catch
                         {
-                            if (PageIndex > 1)
+                            if (PageIndex > 0)
                             {
                                 PageIndex -= 1;
                                 this.DataBind();
+                            }
+                            else
+                            {
+                                throw;
                             }
                         }
                     }
@@ -131,10 +142,14 @@ namespace ixvaTec.xxControls
                         }
                         catch
                         {
-                            if (PageIndex > 1)
+                            if (PageIndex > 0)
                             {
                                 PageIndex -= 1;
                                 this.DataBind();
+                            }
+                            else
+                            {
+                                throw;
                             }
                         }
                     }
