@@ -198,6 +198,7 @@ namespace ec_tests
             _grid.GridBindEvent += delegate { _grid.DataSetSource = Table(); _grid.OnGridBind<DataRowView>(); };
             ((IPostBackEventHandler)_grid).RaisePostBackEvent("Sort$name");
             Assert.Equal("2,1,3", Ids(_grid));
+            Assert.Equal(3, _grid.RecordCount);
             BoundField _missing = new BoundField();
             _missing.DataField = "missing";
             _grid.Columns.Add(_missing);
