@@ -1,13 +1,13 @@
 #!/usr/bin/env bash
 # The web site ec_debug: ./site.sh start | stop | test
 #   start  builds, starts the SQL Server stand-in (stubs/sqlserver.py, database .run/ec_debug.db loaded from
-#          App_Data/ec_role.sql), fastcgi-mono-server4 and nginx (001_Test/nginx.conf), and prints the page's URL
+#          App_Data/ec_role.sql), fastcgi-mono-server4 and nginx (nginx.conf), and prints the page's URL
 #   stop   ends what start started (the ids in .run/*.pid)
 #   test   start, every test (dotnet test), stop
 set -eu
 cd "$(dirname "$0")"
 RUN=$PWD/.run
-WEB=$PWD/001_Test/src/ec_debug
+WEB=$PWD/ec_debug
 URL=http://127.0.0.1:8080/Test/Test01.aspx
 
 stop()
@@ -29,7 +29,7 @@ start()
     echo $! > "$RUN/sqlserver.pid"
     fastcgi-mono-server4 /applications=/:"$WEB" /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &
     echo $! > "$RUN/fastcgi.pid"
-    nginx -p "$PWD/" -c 001_Test/nginx.conf -e .run/nginx.error.log
+    nginx -p "$PWD/" -c nginx.conf -e .run/nginx.error.log
     for _try in $(seq 1 120); do
         if curl -sf -o /dev/null "$URL"; then
             echo "ec_debug: $URL"

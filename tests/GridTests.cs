@@ -11,7 +11,7 @@ using Xunit;
 namespace ec_tests
 {
     /// <summary>
-    /// The grid control (002_Control) and its older name FarGridView (003_part), bound and posted back outside a web server
+    /// The grid control xxGridView and its older name FarGridView, bound and posted back outside a web server
     /// </summary>
     public class GridTests
     {
