@@ -68,7 +68,7 @@ namespace ixvaTec.xxControls
             }
             get
             {
-                return (string)Convert.ToString(ViewState["CurrentSortDirection"]);
+                return Convert.ToString(ViewState["CurrentSortDirection"]);
             }
         }
         #endregion

@@ -84,9 +84,9 @@ namespace ixvaTec.xxControls
         int IComparer<T>.Compare(T t1, T t2)
         {
             //get the Value of the t1, t2
-            object tt1 = this._type.InvokeMember(this.info.name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.GetProperty, (System.Reflection.Binder)null, t1, (object[])null);
+            object tt1 = this._type.InvokeMember(this.info.name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.GetProperty, null, t1, null);
 
-            object tt2 = this._type.InvokeMember(this.info.name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.GetProperty, (System.Reflection.Binder)null, t2, (object[])null);
+            object tt2 = this._type.InvokeMember(this.info.name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.GetProperty, null, t2, null);
 
             if (this.info.direction != "asc")
             {
