@@ -15,31 +15,8 @@ namespace ixvaTec.xxControls
         /// </summary>
         public event EventHandler GridBindEvent
         {
-            add
-            {
-                EventHandler _handler = this.gridBindHandler;
-                EventHandler _prev_handler;
-                do
-                {
-                    _prev_handler = _handler;
-                    EventHandler _next_handler = (EventHandler)Delegate.Combine((Delegate)_prev_handler, (Delegate)value);
-                    _handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.gridBindHandler, _next_handler, _prev_handler);
-                }
-                while (_handler != _prev_handler);
-                
-            }
-            remove
-            {
-                EventHandler _handler = this.gridBindHandler;
-                EventHandler _prev_handler;
-                do
-                {
-                    _prev_handler=_handler;
-                    EventHandler _next_handler= (EventHandler)Delegate.Remove((Delegate)_prev_handler,(Delegate)value);
-                    _handler=System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.gridBindHandler,_next_handler,_prev_handler);
-                }
-                while(_handler!=_prev_handler);
-            }
+            add { gridBindHandler += value; }
+            remove { gridBindHandler -= value; }
         }
         /// <summary>
         /// xxGridView.gridBindHandler
