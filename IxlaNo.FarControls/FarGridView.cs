@@ -516,12 +516,12 @@ namespace IxlaNo.FarControls
     {       
         public void InstantiateIn(Control container)
         {
-            CheckBox dr = new CheckBox();
-            dr.ID = "FarGV_ColumnSelector";
-            dr.ClientIDMode = ClientIDMode.AutoID;
-            dr.CssClass = "far_rowsselector";
+            CheckBox chk = new CheckBox();
+            chk.ID = "FarGV_ColumnSelector";
+            chk.ClientIDMode = ClientIDMode.AutoID;
+            chk.CssClass = "far_rowsselector";
 
-            container.Controls.AddAt(0, dr);            
+            container.Controls.AddAt(0, chk);            
         }
     }
 
@@ -529,12 +529,12 @@ namespace IxlaNo.FarControls
     {
         public void InstantiateIn(Control container)
         {
-            HtmlInputCheckBox dr = new HtmlInputCheckBox();
-            dr.ID = "FarGV_ColumnSelectorAll";
-            dr.ClientIDMode = ClientIDMode.Static;
-            dr.Attributes["onclick"] = "FarGridView_ColumnSelectorAll();";
+            HtmlInputCheckBox chk = new HtmlInputCheckBox();
+            chk.ID = "FarGV_ColumnSelectorAll";
+            chk.ClientIDMode = ClientIDMode.Static;
+            chk.Attributes["onclick"] = "FarGridView_ColumnSelectorAll();";
             
-            container.Controls.Add(dr);
+            container.Controls.Add(chk);
         }
     }
 
