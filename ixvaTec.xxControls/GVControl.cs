@@ -85,7 +85,7 @@ namespace ixvaTec.xxControls
             get { return bool.Parse(ViewState["AllowMultiSelect"].ToString()); }
         }
         /// <summary>
-        /// xxGridView.SelectColumn
+        /// xxGridView.AllowMultiSelectColumn
         /// </summary>
         [Category("MultiSelect")]
         [DefaultValue(0)]

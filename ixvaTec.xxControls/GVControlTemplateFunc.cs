@@ -15,7 +15,7 @@ namespace ixvaTec.xxControls
         /// </summary>
         /// <param name="_row">"_row"</param>
         /// <param name="_colIndex">"_colIndex"</param>
-        /// <param name="_currImage">"aCurrImage"</param>
+        /// <param name="_currImage">"_currImage"</param>
         private void AddSortImage(GridViewRow _row, int _colIndex, string _currImage)
         {
             if (-1==_colIndex)
